@@ -6,6 +6,7 @@ using System.IO;
 using FireFormData;
 using FireFormInterfaces.Forms2023;
 using FireFormData.Forms2023;
+using ImageMaker;
 
 namespace FireFormPDF.Forms2023
 {
