@@ -72,7 +72,7 @@ namespace FireFormPDF.Tests
             Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("PRINTER_OUT", printerOut);
             Print_5151_L18B_1098_2023_FrVwng printer = new Print_5151_L18B_1098_2023_FrVwng();
-            PrintParameters parameters = new PrintParameters { PrePrintedOffset = new PointF(20, 30) };
+            PrintParameters parameters = new PrintParameters { PrePrintedOffset = new PointF(20, 30), PrePrintedSizeOffset = new SizeF(6.12f, -7.92f) };
 
             List<List<Word>> unmoved = Pages(printer.PrintToPDF(Forms("ALPHA", "BRAVO"), parameters));
             printer.Print(Forms("ALPHA", "BRAVO"), parameters);
@@ -82,8 +82,10 @@ namespace FireFormPDF.Tests
             Assert.Equal(2, printed.Count);
             Word before = Find(unmoved[1], "BRAVO").Single();
             Word after = Find(printed[1], "BRAVO").Single();
-            Assert.Equal(before.BoundingBox.Left + 20, after.BoundingBox.Left, 2);
-            Assert.Equal(before.BoundingBox.Bottom - 30, after.BoundingBox.Bottom, 2);
+            // Letter is 612 x 792 points: the size offset stretches by 1 % and shrinks by 1 %,
+            // keeping the moved top edge in place.
+            Assert.Equal(before.BoundingBox.Left * 1.01 + 20, after.BoundingBox.Left, 2);
+            Assert.Equal(792 - (792 - before.BoundingBox.Bottom) * 0.99 - 30, after.BoundingBox.Bottom, 2);
             Directory.Delete(printerOut, true);
         }
 
