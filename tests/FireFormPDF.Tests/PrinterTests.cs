@@ -39,14 +39,14 @@ namespace FireFormPDF.Tests
         public static IEnumerable<object[]> Layouts()
         {
             return typeof(Print_5150_L18A_1098_2023_OUTPUT).Assembly.GetTypes()
-                .Where(t => t.IsClass && typeof(IPrint).IsAssignableFrom(t)).Select(t => new object[] { t.Name });
+                .Where(t => t.IsClass && typeof(IPrint).IsAssignableFrom(t)).Select(t => new object[] { t });
         }
 
         [Theory]
         [MemberData(nameof(Layouts))]
-        public void EveryLayoutFillsItsEmbeddedTemplate(string className)
+        public void EveryLayoutFillsItsEmbeddedTemplate(Type layout)
         {
-            IPrint printer = (IPrint)Activator.CreateInstance(typeof(Print_5150_L18A_1098_2023_OUTPUT).Assembly.GetType("FireFormPDF.Forms2023." + className));
+            IPrint printer = (IPrint)Activator.CreateInstance(layout);
             List<List<Word>> pages = Pages(printer.PrintToPDF(Forms("ALPHA"), new PrintParameters()));
             Assert.Single(pages);
             Assert.Single(Find(pages[0], "ALPHA"));
