@@ -62,15 +62,15 @@ namespace FireFormPDF.Forms2023
 
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream stFile = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate g = new Generate(stFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
+            Generate generator = new Generate(stFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
             foreach (var page in actualPages)
             {
-                g.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
             // GetTempFileName creates an empty file for Save to write into. The bytes are copied
             // into memory so the file can be deleted before the stream is returned.
             string tempPdf = Path.GetTempFileName();
-            g.Save(tempPdf);
+            generator.Save(tempPdf);
             System.IO.MemoryStream ms = new MemoryStream( System.IO.File.ReadAllBytes(tempPdf));
             // Callers read the stream from its start.
             ms.Position = 0;
@@ -98,16 +98,16 @@ namespace FireFormPDF.Forms2023
 
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream stFile = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate g = new Generate(stFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
+            Generate generator = new Generate(stFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
             foreach (var page in actualPages)
             {
-                g.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
-            List<string> fileList = g.SaveToFiles();
+            List<string> fileList = generator.SaveToFiles();
             // Render gets the saved page files and the pre-printed offsets. PrintPdf then sends
             // them to the printer.
-            Render r = new Render(fileList, parameters.PrePrintedOffset,parameters.PrePrintedSizeOffset);
-            r.PrintPdf();
+            Render renderEngine = new Render(fileList, parameters.PrePrintedOffset,parameters.PrePrintedSizeOffset);
+            renderEngine.PrintPdf();
 
         }
 

@@ -101,8 +101,8 @@ namespace FireFormPDF.Forms2023
             var tempStorage = generator.SaveToFiles();
 
 
-            var RenderEngine = new Render(tempStorage, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            RenderEngine.PrintPdf();
+            var renderEngine = new Render(tempStorage, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            renderEngine.PrintPdf();
         }
 
         /// <summary>
