@@ -25,10 +25,7 @@ namespace FireFormPDF.Forms2023
         public System.Collections.Generic.List<I_1098> ExtractOperableItems(System.Collections.Generic.List<object> objects)
         {
             Type itemType = typeof(I_1098);
-            
-            var operable = objects.Where(q => itemType.IsAssignableFrom(q.GetType())).Select(q=>(I_1098)q).ToList();
-                
-            return operable;
+            return objects.Where(q => itemType.IsAssignableFrom(q.GetType())).Select(q=>(I_1098)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -45,8 +42,7 @@ namespace FireFormPDF.Forms2023
             {
                 // The as-cast yields null for any I_1098 that is not a _1098.
                 var typedItem = form as _1098;
-                var fieldData = typedItem.ToFieldData(); // Convert item to FieldData
-                data.Add(fieldData);
+                data.Add(typedItem.ToFieldData()); // Convert item to FieldData
             }
 
             var mergedData = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
@@ -83,8 +79,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in operableForms)
             {
                 var typedItem = form as _1098;
-                var fieldData = typedItem.ToFieldData(); // Convert item to FieldData
-                data.Add(fieldData);
+                data.Add(typedItem.ToFieldData()); // Convert item to FieldData
             }
 
             var mergedData = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);

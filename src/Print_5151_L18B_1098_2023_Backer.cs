@@ -34,8 +34,7 @@ namespace FireFormPDF.Forms2023
         public List<FireFormInterfaces.Forms2023.I_1098> ExtractOperableItems(List<object> objects)
         {
             Type type = typeof(FireFormInterfaces.Forms2023.I_1098);
-            List<FireFormInterfaces.Forms2023.I_1098> items = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (FireFormInterfaces.Forms2023.I_1098)q).ToList();
-            return items;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (FireFormInterfaces.Forms2023.I_1098)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -52,8 +51,7 @@ namespace FireFormPDF.Forms2023
             foreach (var item in items)
             {
                 FireFormData.Forms2023._1098 frm = item as FireFormData.Forms2023._1098;
-                List<FieldData> fldList = frm.ToFieldData();
-                data.Add(fldList);
+                data.Add(frm.ToFieldData());
             }
 
             // Dense repeats each form in every slot of its own page. Other kinds fill the slots
@@ -90,8 +88,7 @@ namespace FireFormPDF.Forms2023
             foreach (var item in items)
             {
                 FireFormData.Forms2023._1098 frm = item as FireFormData.Forms2023._1098;
-                List<FieldData> fldList = frm.ToFieldData();
-                data.Add(fldList);
+                data.Add(frm.ToFieldData());
             }
 
             List<List<FieldData>> actualPages = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Dense),parameters.DefaultData);
@@ -166,8 +163,7 @@ namespace FireFormPDF.Forms2023
                     {
                         // Only defaults whose name ends in the slot number belong to that slot.
                         // For example, slot 1 takes names ending in "1".
-                        List<FieldData> defaultFields = defaultData.Where(q => q.Name.EndsWith(formNo.ToString())).ToList();
-                        lstPageData.AddRange(defaultFields);
+                        lstPageData.AddRange(defaultData.Where(q => q.Name.EndsWith(formNo.ToString())).ToList());
                     }
                     // At 0 per page this is true for every form, so each form is stored alone and
                     // formNo resets to 1.
