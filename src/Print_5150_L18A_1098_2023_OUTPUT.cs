@@ -22,7 +22,7 @@ namespace FireFormPDF.Forms2023
         /// Keeps only entries whose runtime type implements I_1098, in input order; other objects
         /// are dropped. Entries must not be null, since GetType is called on each.
         /// </summary>
-        public System.Collections.Generic.List<I_1098> ExtractOperableItems(System.Collections.Generic.List<object> objects)
+        public List<I_1098> ExtractOperableItems(List<object> objects)
         {
             Type itemType = typeof(I_1098);
             return objects.Where(q => itemType.IsAssignableFrom(q.GetType())).Select(q=>(I_1098)q).ToList();
@@ -59,7 +59,7 @@ namespace FireFormPDF.Forms2023
 
             // The file is read fully into memory so it can be deleted before returning; the caller
             // owns the stream.
-            string tempPath = System.IO.Path.GetTempFileName();
+            string tempPath = Path.GetTempFileName();
             generator.Save(tempPath);
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempPath));
             stream.Position = 0;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FireFormInterfaces;
-using Render = ImageMaker.Render;
-using Generate = ImageMaker.Generate;
 using System.Reflection;
 using System.IO;
 using ImageMaker;
@@ -69,10 +67,10 @@ namespace FireFormPDF.Forms2023
             // into memory so the file can be deleted before the stream is returned.
             string tempPdf = Path.GetTempFileName();
             generator.Save(tempPdf);
-            System.IO.MemoryStream ms = new MemoryStream( System.IO.File.ReadAllBytes(tempPdf));
+            MemoryStream ms = new MemoryStream(File.ReadAllBytes(tempPdf));
             // Callers read the stream from its start.
             ms.Position = 0;
-            System.IO.File.Delete(tempPdf);
+            File.Delete(tempPdf);
             return ms;
         }
 
